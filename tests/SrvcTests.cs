@@ -47,10 +47,10 @@ public class srvc_test_l : IClassFixture<srvc_fixture_l> {
     socket_n.Send(z_p.to_utf8_yx("0" + z_p.password_n.pwd15_server_name_s(request_si + time_s) + request_si));
     return socket_n;
   }
-  static string answer_s(Socket socket_ni) {
+  string answer_s(Socket socket_ni) {
     var get_yx = new byte[1026];
     int length_i = socket_ni.Receive(get_yx);
-    return System.Text.Encoding.UTF8.GetString(get_yx, 0, length_i);
+    return z_p.to_utf8_s(get_yx, 0, length_i);
   }
   string call_s(string request_si, int ago_i = 0) {
     using(var socket_n = request_n(request_si, ago_i)) return answer_s(socket_n);
@@ -62,7 +62,7 @@ public class srvc_test_l : IClassFixture<srvc_fixture_l> {
     using(var socket_n = request_n(request_si)) {
       for(;;) {
         int length_i = socket_n.Receive(get_yx);
-        if('0' != get_yx[0]) { err_s = System.Text.Encoding.UTF8.GetString(get_yx, 0, length_i); break; }
+        if('0' != get_yx[0]) { err_s = z_p.to_utf8_s(get_yx, 0, length_i); break; }
         if(1 == length_i) break;
         data_n.Write(get_yx, 1, length_i - 1);
         socket_n.Send(new byte[] { 48 });
