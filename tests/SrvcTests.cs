@@ -92,6 +92,13 @@ public class srvc_test_l : IClassFixture<srvc_fixture_l> {
     string err_s;
     Assert.Equal(data_yx, get_yx(" SERVER_GET TMP X JA T SYS BAT put.bin", out err_s));
     Assert.Equal("", err_s);
+    using(var socket_n = request_n(" SERVER_PUT TMP X JA T SYS BAT cut.bin")) {
+      Assert.Equal("0", answer_s(socket_n));
+      socket_n.Send(new byte[] { 48 }.Concat(data_yx.Take(1024)).ToArray());
+      Assert.Equal("0", answer_s(socket_n));
+    }
+    Thread.Sleep(500);
+    Assert.False(File.Exists(z_p.get_tmp_path_s(z_p.dir_s, "TIME") + "cut.bin"));
   }
 
   [Fact]
@@ -106,12 +113,23 @@ public class srvc_test_l : IClassFixture<srvc_fixture_l> {
     get_yx(" SERVER_GET NAME X JA T SYS BAT missing.txt", out err_s);
     Assert.StartsWith("9", err_s);
     Assert.Contains("missing.txt", err_s);
+    Directory.CreateDirectory(root_s + "SYS2" + z_p.dir_s + "NAME_T");
+    File.WriteAllText(root_s + "SYS2" + z_p.dir_s + "NAME_T" + z_p.dir_s + "a.txt", "system2");
+    var system_sx = Enumerable.Range(0, 3000).Select(i => 0 == i % 2 ? "SYS" : "SYS2").ToArray();
+    var got_sx = system_sx.AsParallel().WithDegreeOfParallelism(60).Select(system_s =>
+      z_p.to_utf8_s(get_yx(" SERVER_GET NAME X JA T " + system_s + " BAT a.txt", out err_s), 0, 99)).ToArray();
+    Assert.Equal(system_sx.Select(system_s => "SYS" == system_s ? "system" : "system2"), got_sx);
   }
 
   [Fact]
   public void password_is_checked_by_time_and_length_v() {
     Assert.Equal("9Password error", call_s(" SERVER_BAT F X JA T SYS none.sh", 30));
     using(var socket_n = new TcpClient("127.0.0.1", z_p.SERVICE_PORT_NO)) { }
+    using(var socket_n = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp)) {
+      socket_n.Connect(IPAddress.Loopback, z_p.SERVICE_PORT_NO);
+      socket_n.LingerState = new LingerOption(true, 0);
+    }
+    Thread.Sleep(500);
     using(var socket_n = new TcpClient("127.0.0.1", z_p.SERVICE_PORT_NO)) {
       socket_n.Client.Send(z_p.to_utf8_yx("0short"));
       Assert.Equal("9Password error(Length)", answer_s(socket_n.Client));

@@ -81,7 +81,7 @@ internal class ii_srvc2_l {
   ii_socket_l socket_n;
 
   public ii_srvc2_l(Socket Socket_ni, ii_z_l z_ni) {
-    z_p = z_ni;
+    z_p = new ii_z_l(z_ni.main_program_s, new string[0]);
     Socket_n = Socket_ni;
     get_yx = new byte[1026];
     put_yx = new byte[1026];
@@ -195,7 +195,10 @@ internal class ii_srvc2_l {
       }
     }
 
-    Socket_n.Shutdown(SocketShutdown.Both);
+    try {
+      Socket_n.Shutdown(SocketShutdown.Both);
+    } catch(Exception) {
+    }
     try {
       Socket_n.Close();
     } catch(Exception) {
@@ -244,7 +247,7 @@ public class ii_socket_l {
         return_i = 1;
         break;
       }
-      if(zero_y != get_yx[0]) {
+      if(0 == length_i || zero_y != get_yx[0]) {
         if(1 < length_i) z_p.err_s = z_p.to_utf8_s(get_yx, 1, length_i - 1);
         else z_p.err_s = "";
         return_i = 1;
@@ -279,7 +282,7 @@ public class ii_socket_l {
         stop = 1;
         break;
       }
-      if(zero_y != get_yx[0]) {
+      if(0 == length_i || zero_y != get_yx[0]) {
         if(1 < length_i) z_p.err_s = z_p.to_utf8_s(get_yx, 1, length_i - 1);
         else z_p.err_s = "";
         stop = 1;
