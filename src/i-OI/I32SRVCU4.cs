@@ -183,8 +183,7 @@ internal class ii_srvc2_l {
 
     if(-1 == stop || z_p.e3s_b(command_s, "SERVER_PUT", "SERVER_BAT")) {
       if(-1 == stop) {
-        string err2_s = "9" + z_p.err_s;
-        put_yx = z_p.to_utf8_yx(err2_s);
+        put_yx = z_p.to_utf8_yx("9" + z_p.err_s);
         put_length = put_yx.Length;
       }
       try {

@@ -139,7 +139,7 @@ public class ii_password_l {
     }
     for(i = 0; 15 > i; i++) {
       for(j = 0; 15 > j; j++) {
-        data4[i] = (int)(data1[j] * (kansu1 + j) / 5 - data2[j] * (kansu2 + i) / 6 + data3[j] * (kansu3 + i + j) / 7);
+        data4[i] = data1[j] * (kansu1 + j) / 5 - data2[j] * (kansu2 + i) / 6 + data3[j] * (kansu3 + i + j) / 7;
         kansu1 += data2[j] * (-i - j + 3);
         kansu3 += data3[j] * (i - j + 4);
         kansu2 += data1[j] * (i + j + 5);
